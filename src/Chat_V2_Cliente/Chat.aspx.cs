@@ -44,8 +44,12 @@ namespace Chat_V2_Cliente
 
                 foreach (String nombreParte in partes)
                 {
-                    // Empty pieces from repeated separators are skipped here, since they leave the
-                    // accumulated name empty and are only appended after it.
+                    // Empty pieces from repeated separators are skipped.
+                    if (nombreParte == "")
+                    {
+                        continue;
+                    }
+
                     if (nombreCorrecto == "")
                     {
                         nombreCorrecto = nombreParte;
