@@ -23,12 +23,12 @@
         <asp:UpdatePanel ID="UpdatePanel1" runat="server">
             <ContentTemplate>
                 <asp:Panel ID="Panel2" runat="server">
-                    <asp:UpdatePanel ID="updateChat" runat="server">
+                    <asp:UpdatePanel ID="updateChat" runat="server" UpdateMode="Conditional">
                         <ContentTemplate>
                             <iframe id="Iframe2" runat="server" src="Conversacion.aspx" style="width: 100%; height: 300px;"></iframe>
                         </ContentTemplate>
                     </asp:UpdatePanel>
-                    <asp:UpdatePanel ID="updateEnviar" runat="server">
+                    <asp:UpdatePanel ID="updateEnviar" runat="server" UpdateMode="Conditional">
                         <ContentTemplate>
                             <dx:ASPxMemo ID="txtMensaje" runat="server" Rows="3" Columns="60" onkeydown="txtMensaje_KeyDown(event)" />
                             <dx:ASPxButton ID="btnEnviar" runat="server" Text="Enviar" OnClick="btnEnviar_Click" />
