@@ -24,13 +24,17 @@ dotnet build Chat_V2.sln -nologo -v q
 mkdir -p "$run"
 
 # PostgreSQL: un clúster propio en .run/pg, en 127.0.0.1:5433, con la base chat recién creada.
-if [ ! -f "$run/pg/PG_VERSION" ]; then
-    rm -rf "$run/pg"
-    install -d -o postgres -g postgres "$run/pg"
-    runuser -u postgres -- "$PG_BIN/initdb" -D "$run/pg" -A trust -U postgres -E UTF8 >/dev/null
+# Si el usuario postgres no llega a la carpeta del proyecto, .run/pg apunta a una carpeta de /tmp.
+if [ ! -e "$run/pg" ] && ! runuser -u postgres -- test -x "$run"; then
+    ln -s "$(mktemp -d /tmp/chat_v2_pg.XXXXXX)" "$run/pg"
 fi
-runuser -u postgres -- "$PG_BIN/pg_ctl" -D "$run/pg" -l "$run/pg/log.txt" -w \
-    -o "-p 5433 -k $run/pg -c listen_addresses=127.0.0.1" start >/dev/null
+pg=$(readlink -f "$run/pg")
+if [ ! -f "$pg/PG_VERSION" ]; then
+    install -d -o postgres -g postgres -m 700 "$pg"
+    (cd / && runuser -u postgres -- "$PG_BIN/initdb" -D "$pg" -A trust -U postgres -E UTF8 >/dev/null)
+fi
+(cd / && runuser -u postgres -- "$PG_BIN/pg_ctl" -D "$pg" -l "$pg/log.txt" -w \
+    -o "-p 5433 -k $pg -c listen_addresses=127.0.0.1" start >/dev/null)
 psql -X -q -h 127.0.0.1 -p 5433 -U postgres -d postgres -c "DROP DATABASE IF EXISTS chat" -c "CREATE DATABASE chat"
 psql -X -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -p 5433 -U postgres -d chat -f src/ContactosDatos/BaseDatos.sql >/dev/null
 
