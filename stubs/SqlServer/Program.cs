@@ -229,15 +229,15 @@ namespace SqlServer
             string procedimiento = r.Texto(r.UInt16());
             r.UInt16();
 
-            var parametros = new List<Parametro>();
-            while (r.Posicion < d.Length && d[r.Posicion] != 0x80 && d[r.Posicion] != 0xFF)
-            {
-                parametros.Add(LeerParametro(r));
-            }
-
             var s = new MemoryStream();
             try
             {
+                var parametros = new List<Parametro>();
+                while (r.Posicion < d.Length && d[r.Posicion] != 0x80 && d[r.Posicion] != 0xFF)
+                {
+                    parametros.Add(LeerParametro(r));
+                }
+
                 List<Conjunto> conjuntos = await Llamar(procedimiento, parametros);
                 var salidas = parametros.Where(p => p.Salida).ToList();
                 if (salidas.Count > 0 && conjuntos.Count > 0)
@@ -267,8 +267,9 @@ namespace SqlServer
                 }
                 s.Write(Done(0xFE, 0, 0));
             }
-            catch (NpgsqlException ex)
+            catch (Exception ex)
             {
+                // Llega a SqlClient como SqlException.
                 s = new MemoryStream();
                 Error(s, ex.Message);
                 s.Write(Done(0xFE, 0x0002, 0));
