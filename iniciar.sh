@@ -35,7 +35,7 @@ if [ ! -f "$pg/PG_VERSION" ]; then
 fi
 (cd / && runuser -u postgres -- "$PG_BIN/pg_ctl" -D "$pg" -l "$pg/log.txt" -w \
     -o "-p 5433 -k $pg -c listen_addresses=127.0.0.1" start >/dev/null)
-psql -X -q -h 127.0.0.1 -p 5433 -U postgres -d postgres -c "DROP DATABASE IF EXISTS chat" -c "CREATE DATABASE chat"
+psql -X -q -h 127.0.0.1 -p 5433 -U postgres -d postgres -c "SET client_min_messages = warning" -c "DROP DATABASE IF EXISTS chat" -c "CREATE DATABASE chat"
 psql -X -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -p 5433 -U postgres -d chat -f src/ContactosDatos/BaseDatos.sql >/dev/null
 
 # Stand-in de SQL Server en 127.0.0.1:1433.
