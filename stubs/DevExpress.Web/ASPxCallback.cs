@@ -7,12 +7,6 @@ namespace DevExpress.Web.ASPxClasses
 {
     public class CallbackEventArgsBase : EventArgs
     {
-        public CallbackEventArgsBase(string parameter)
-        {
-            Parameter = parameter;
-        }
-
-        public string Parameter { get; private set; }
     }
 }
 
@@ -20,15 +14,6 @@ namespace DevExpress.Web.ASPxCallback
 {
     public class CallbackEventArgs : DevExpress.Web.ASPxClasses.CallbackEventArgsBase
     {
-        public CallbackEventArgs(string parameter) : base(parameter)
-        {
-            Result = "";
-        }
-
-        /// <summary>
-        /// Texto que se devuelve al cliente.
-        /// </summary>
-        public string Result { get; set; }
     }
 
     public delegate void CallbackEventHandler(object source, CallbackEventArgs e);
@@ -39,8 +24,6 @@ namespace DevExpress.Web.ASPxCallback
     /// </summary>
     public class ASPxCallback : Control, ICallbackEventHandler
     {
-        private string resultado = "";
-
         public event CallbackEventHandler Callback;
 
         protected override void OnPreRender(EventArgs e)
@@ -60,19 +43,15 @@ namespace DevExpress.Web.ASPxCallback
 
         public void RaiseCallbackEvent(string eventArgument)
         {
-            CallbackEventArgs args = new CallbackEventArgs(eventArgument);
-
             if (Callback != null)
             {
-                Callback(this, args);
+                Callback(this, new CallbackEventArgs());
             }
-
-            resultado = args.Result;
         }
 
         public string GetCallbackResult()
         {
-            return resultado;
+            return "";
         }
     }
 }

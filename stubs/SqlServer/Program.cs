@@ -20,7 +20,6 @@ namespace SqlServer
         public string Nombre;
         public bool Salida;
         public byte Tipo;
-        public byte[] InfoTipo;
         public object Valor;
     }
 
@@ -283,17 +282,14 @@ namespace SqlServer
             p.Nombre = r.Texto(r.Byte());
             p.Salida = (r.Byte() & 0x01) != 0;
             p.Tipo = r.Byte();
-            int inicioInfo = r.Posicion;
             switch (p.Tipo)
             {
                 case 0x26:
                 case 0x68:
                 case 0x6F:
-                case 0x6D:
                     {
                         r.Byte();
                         int largo = r.Byte();
-                        p.InfoTipo = r.Copia(inicioInfo);
                         byte[] v = r.Bytes(largo);
                         if (largo == 0)
                         {
@@ -301,35 +297,22 @@ namespace SqlServer
                         }
                         if (p.Tipo == 0x26)
                         {
-                            p.Valor = largo == 8 ? BitConverter.ToInt64(v) : largo == 4 ? BitConverter.ToInt32(v) : largo == 2 ? BitConverter.ToInt16(v) : (int)v[0];
+                            p.Valor = BitConverter.ToInt32(v);
                         }
                         else if (p.Tipo == 0x68)
                         {
                             p.Valor = v[0] != 0;
                         }
-                        else if (p.Tipo == 0x6D)
-                        {
-                            p.Valor = largo == 8 ? BitConverter.ToDouble(v) : BitConverter.ToSingle(v);
-                        }
-                        else if (largo == 8)
-                        {
-                            p.Valor = new DateTime(1900, 1, 1).AddDays(BitConverter.ToInt32(v, 0)).AddMilliseconds(Math.Round(BitConverter.ToUInt32(v, 4) / 0.3));
-                        }
                         else
                         {
-                            p.Valor = new DateTime(1900, 1, 1).AddDays(BitConverter.ToUInt16(v, 0)).AddMinutes(BitConverter.ToUInt16(v, 2));
+                            p.Valor = new DateTime(1900, 1, 1).AddDays(BitConverter.ToInt32(v, 0)).AddMilliseconds(Math.Round(BitConverter.ToUInt32(v, 4) / 0.3));
                         }
                         break;
                     }
                 case 0xE7:
-                case 0xEF:
-                case 0xA7:
-                case 0xAF:
                     {
                         int maximo = r.UInt16();
                         r.Bytes(5);
-                        p.InfoTipo = r.Copia(inicioInfo);
-                        Encoding codificacion = p.Tipo == 0xE7 || p.Tipo == 0xEF ? Encoding.Unicode : Encoding.Latin1;
                         if (maximo == 0xFFFF)
                         {
                             // PLP: largo total de 8 bytes y trozos con su largo, hasta uno de 0.
@@ -344,14 +327,14 @@ namespace SqlServer
                             {
                                 texto.Write(r.Bytes((int)trozo));
                             }
-                            p.Valor = codificacion.GetString(texto.ToArray());
+                            p.Valor = Encoding.Unicode.GetString(texto.ToArray());
                         }
                         else
                         {
                             int largo = r.UInt16();
                             if (largo != 0xFFFF)
                             {
-                                p.Valor = codificacion.GetString(r.Bytes(largo));
+                                p.Valor = Encoding.Unicode.GetString(r.Bytes(largo));
                             }
                         }
                         break;
@@ -417,7 +400,7 @@ namespace SqlServer
             {
                 c.Columnas.Add(lector.GetName(i));
                 Type t = lector.GetFieldType(i);
-                c.Tipos.Add(t == typeof(short) ? typeof(int) : t == typeof(decimal) || t == typeof(float) ? typeof(double) : t == typeof(DateTimeOffset) ? typeof(DateTime) : t);
+                c.Tipos.Add(t == typeof(int) || t == typeof(bool) || t == typeof(DateTime) ? t : typeof(string));
             }
             while (await lector.ReadAsync())
             {
@@ -426,7 +409,7 @@ namespace SqlServer
                 {
                     object v = lector.IsDBNull(i) ? null : lector.GetValue(i);
                     Type t = c.Tipos[i];
-                    fila[i] = v == null ? null : t == typeof(int) || t == typeof(long) || t == typeof(bool) || t == typeof(double) || t == typeof(DateTime) ? Convert.ChangeType(v is DateTimeOffset o ? o.LocalDateTime : v, t) : Convert.ToString(v);
+                    fila[i] = v == null || t != typeof(string) ? v : Convert.ToString(v);
                 }
                 c.Filas.Add(fila);
             }
@@ -437,10 +420,9 @@ namespace SqlServer
         {
             switch (p.Tipo)
             {
-                case 0x26: return p.InfoTipo[1] == 8 ? NpgsqlDbType.Bigint : NpgsqlDbType.Integer;
+                case 0x26: return NpgsqlDbType.Integer;
                 case 0x68: return NpgsqlDbType.Boolean;
                 case 0x6F: return NpgsqlDbType.Timestamp;
-                case 0x6D: return NpgsqlDbType.Double;
                 default: return NpgsqlDbType.Text;
             }
         }
@@ -487,7 +469,7 @@ namespace SqlServer
             s.WriteByte(0x01);
             s.Write(BitConverter.GetBytes(0u));
             s.Write(BitConverter.GetBytes((ushort)0x0001));
-            Type t = p.Tipo == 0x26 ? (p.InfoTipo[1] == 8 ? typeof(long) : typeof(int)) : p.Tipo == 0x68 ? typeof(bool) : p.Tipo == 0x6F ? typeof(DateTime) : p.Tipo == 0x6D ? typeof(double) : typeof(string);
+            Type t = p.Tipo == 0x26 ? typeof(int) : p.Tipo == 0x68 ? typeof(bool) : p.Tipo == 0x6F ? typeof(DateTime) : typeof(string);
             s.Write(InfoTipo(t));
             Valor(s, t, p.Valor == null ? null : t == typeof(string) ? Convert.ToString(p.Valor) : Convert.ChangeType(p.Valor, t));
         }
@@ -495,9 +477,7 @@ namespace SqlServer
         static byte[] InfoTipo(Type t)
         {
             if (t == typeof(int)) return new byte[] { 0x26, 4 };
-            if (t == typeof(long)) return new byte[] { 0x26, 8 };
             if (t == typeof(bool)) return new byte[] { 0x68, 1 };
-            if (t == typeof(double)) return new byte[] { 0x6D, 8 };
             if (t == typeof(DateTime)) return new byte[] { 0x6F, 8 };
             // nvarchar(max)
             return new byte[] { 0xE7, 0xFF, 0xFF }.Concat(Intercalacion).ToArray();
@@ -529,9 +509,7 @@ namespace SqlServer
             }
             byte[] b;
             if (t == typeof(int)) b = BitConverter.GetBytes((int)v);
-            else if (t == typeof(long)) b = BitConverter.GetBytes((long)v);
             else if (t == typeof(bool)) b = new byte[] { (byte)((bool)v ? 1 : 0) };
-            else if (t == typeof(double)) b = BitConverter.GetBytes((double)v);
             else
             {
                 // datetime: días desde 1900-01-01 y trescientosavos de segundo.
@@ -608,11 +586,6 @@ namespace SqlServer
             Array.Copy(datos, Posicion, b, 0, n);
             Posicion += n;
             return b;
-        }
-
-        public byte[] Copia(int desde)
-        {
-            return datos[desde..Posicion];
         }
 
         public byte Byte() { return Bytes(1)[0]; }
