@@ -57,7 +57,7 @@ namespace ContactosDatos
             string retorno = "";
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("storedproceduredInsertaDatos", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -121,7 +121,7 @@ namespace ContactosDatos
 
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("consultarCatalogoProductos", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -155,7 +155,7 @@ namespace ContactosDatos
 
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("SpGetImgPromoAlratorClub", conexion);
                 command.CommandType = CommandType.StoredProcedure;              
                 
@@ -177,7 +177,7 @@ namespace ContactosDatos
         {
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("SpInsertaBlogComentarioPreg", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -223,7 +223,7 @@ namespace ContactosDatos
         {
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("SpInsertaBlogComentarioResp", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -282,7 +282,7 @@ namespace ContactosDatos
         {
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("spGetBlogComentarios", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -308,7 +308,7 @@ namespace ContactosDatos
         {
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("spGetComentariosRespuestas", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -336,7 +336,7 @@ namespace ContactosDatos
         {
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("SpApruebaComentario", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -382,7 +382,7 @@ namespace ContactosDatos
         {
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("SpSiNoApruebaComentario", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -463,7 +463,7 @@ namespace ContactosDatos
                 mailObj.Body = GetBodyFile(linkAprobar, linkDesAprobar, Nombre, Mensaje, DateTime.Now.ToString(), email, rutaProyecto);
                 mailObj.IsBodyHtml = true;
 
-                SmtpClient smtp = new SmtpClient();
+                using SmtpClient smtp = new SmtpClient();
                 smtp.Host = SmtpServer;
                 // No port or SSL is set, so SmtpClient uses its default port 25 with no
                 // encryption.
@@ -516,7 +516,7 @@ namespace ContactosDatos
         {
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("SpInsertaContacto", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -604,7 +604,7 @@ namespace ContactosDatos
                 mailObj.Body = GetBodyFileContacto(Nombre,Apellidos,Asunto,email,Telefono,Mensaje, DateTime.Now.ToString(), rutaProyecto);
                 mailObj.IsBodyHtml = true;
 
-                SmtpClient smtp = new SmtpClient();
+                using SmtpClient smtp = new SmtpClient();
                 smtp.Host = SmtpServer;
                 smtp.Credentials = new NetworkCredential(UserName, Password);                
                 smtp.Send(mailObj);
@@ -684,7 +684,7 @@ namespace ContactosDatos
         {
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("spGetBlogComentariosByBlogID", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -716,7 +716,7 @@ namespace ContactosDatos
         {
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("spGetBlogComentariosByBlogIDCustom", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -746,7 +746,7 @@ namespace ContactosDatos
 
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("consultarEstados", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -769,7 +769,7 @@ namespace ContactosDatos
 
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("consultarMunicipios", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -803,7 +803,7 @@ namespace ContactosDatos
             string curp = "";
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("guardarRegistroPaciente", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -900,7 +900,7 @@ namespace ContactosDatos
         {
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("SpInsertLikePregunta", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -932,7 +932,7 @@ namespace ContactosDatos
         {
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("SpInsertNoLikePregunta", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -961,7 +961,7 @@ namespace ContactosDatos
         {
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("SpInsertLikeRespuesta", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -990,7 +990,7 @@ namespace ContactosDatos
         {
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("SpInsertNoLikeRespuesta", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -1024,7 +1024,7 @@ namespace ContactosDatos
         {
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("Boletin.spAccionesRubros", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -1082,7 +1082,7 @@ namespace ContactosDatos
 
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("Boletin.spAccionesClaveRedireccion", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -1139,7 +1139,7 @@ namespace ContactosDatos
 
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("Boletin.spAccionesPreviews", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -1196,7 +1196,7 @@ namespace ContactosDatos
         {
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("Boletin.spAccionesHTML", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -1253,7 +1253,7 @@ namespace ContactosDatos
 
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("Boletin.spAccionesTipo", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -1310,7 +1310,7 @@ namespace ContactosDatos
 
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("Boletin.spAccionesEntidad", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -1372,7 +1372,7 @@ namespace ContactosDatos
 
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("Boletin.spAccionesEntidadBoletin", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -1424,7 +1424,7 @@ namespace ContactosDatos
 
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("Boletin.spAccionesRubroBoletin", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -1476,7 +1476,7 @@ namespace ContactosDatos
 
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("Boletin.spAccionesTipoBoletin", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -1534,7 +1534,7 @@ namespace ContactosDatos
 
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("Boletin.spAccionesSexoBoletin", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -1597,7 +1597,7 @@ namespace ContactosDatos
 
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("Boletin.spAccionesBoletin", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -1682,7 +1682,7 @@ namespace ContactosDatos
 
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("Boletin.spAccionesHistorico", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -1720,7 +1720,7 @@ namespace ContactosDatos
 
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("Boletin.spAccionesEnvioBoletin", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -1808,7 +1808,7 @@ namespace ContactosDatos
                 mailObj.IsBodyHtml = true;
 
 
-                SmtpClient smtp = new SmtpClient();
+                using SmtpClient smtp = new SmtpClient();
                 smtp.Credentials = new NetworkCredential(UserName, Password);
                 // Port 587 is set only for the newsletter account. The notification mails keep the
                 // default port.
@@ -1823,28 +1823,6 @@ namespace ContactosDatos
                 _SendResult = false;
             }
 
-            string SmtpServer2, UserName2, Password2;
-            
-            try
-            {
-                SmtpServer2 = "newsletter@sender.example";
-                UserName2 = "Boletin - Example Sender";
-                Password2 = "<SMTP_PASSWORD>";
-                MailMessage objeto_mail1 = new MailMessage(new MailAddress(SmtpServer2, UserName2), new MailAddress("notify@recipient.example", "Example Recipient"));                
-                objeto_mail1.Subject = "Thank You For Your Registration";
-                objeto_mail1.IsBodyHtml = true;
-                objeto_mail1.Body = "Your registration has been done successfully. Thank you.";                    
-                SmtpClient client = new SmtpClient();
-                client.Credentials = new NetworkCredential(SmtpServer2, Password2);
-                client.Host = "smtp.sender.example";
-                client.EnableSsl = true;
-                client.Port = 587;
-                client.Send(objeto_mail1);
-            }
-            catch (Exception ex) { }
-
-            // The result reflects only the first send. Nothing that happens after it changes
-            // _SendResult.
             return _SendResult;
         }
 
@@ -1919,7 +1897,7 @@ namespace ContactosDatos
 
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("Chat.spAccionesSalas", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -1980,7 +1958,7 @@ namespace ContactosDatos
 
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("Chat.spAccionesModeradores", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -2041,7 +2019,7 @@ namespace ContactosDatos
                 sql.Fill(dtb);
 
                 // Closes the connection after Fill, as in AccionesSalas. On the error path Close
-                // is not reached.
+                // is not reached, and the using declaration releases it.
                 conexion.Close();
 
                 return dtb;
@@ -2061,7 +2039,7 @@ namespace ContactosDatos
         {
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("Chat.spAccionesChat", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
@@ -2131,7 +2109,7 @@ namespace ContactosDatos
 
             try
             {
-                SqlConnection conexion = new SqlConnection(csBd);
+                using SqlConnection conexion = new SqlConnection(csBd);
                 SqlCommand command = new SqlCommand("Chat.spAccionesUsuarios", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 

@@ -90,6 +90,19 @@ namespace Chat_V2.Tests
             Assert.Equal(-1, datos.InsertNoLikeRespuesta(0));
         }
 
+        [Fact]
+        public void ComentariosYLikes_DevuelvenLaConexionAlPool()
+        {
+            ContactosDatos.csSql unaConexion = Entorno.DatosDeUnaConexion();
+
+            for (int i = 0; i < 2; i++)
+            {
+                int pregunta = unaConexion.InsertComentarioPreg("Ana", "Pregunta", blog);
+                Assert.True(unaConexion.InsertComentarioRespuesta(pregunta, "Luis", "Respuesta", blog, 0, true) > 0);
+                Assert.Equal(1, unaConexion.InsertLikePregunta(pregunta));
+            }
+        }
+
         static ContactosDatos.csSql Correo(string servidor)
         {
             ContactosDatos.csSql correo = new ContactosDatos.csSql();

@@ -68,6 +68,18 @@ namespace Chat_V2.Tests
         }
 
         [Fact]
+        public void Acciones_DevuelvenLaConexionAlPool()
+        {
+            ContactosDatos.csSql unaConexion = Entorno.DatosDeUnaConexion();
+
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.Single(unaConexion.AccionesBoletin(0, 1, "Boletín", new DateTime(2026, 1, 2), 1, 1, 18, 60, 1, 0, 0).Rows);
+                Assert.Single(unaConexion.AccionesRubros(0, Entorno.Nuevo("r"), "R1", 1, 0, 0).Rows);
+            }
+        }
+
+        [Fact]
         public void AccionesEntidadBoletin()
         {
             int uno = NuevoBoletin(), otro = NuevoBoletin();

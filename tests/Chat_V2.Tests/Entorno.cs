@@ -24,6 +24,17 @@ namespace Chat_V2.Tests
         }
 
         /// <summary>
+        /// csSql con un pool propio de una sola conexión: si una llamada no la devuelve, la
+        /// siguiente espera tres segundos y falla.
+        /// </summary>
+        public static ContactosDatos.csSql DatosDeUnaConexion()
+        {
+            ContactosDatos.csSql datos = Datos();
+            datos.csBd += ";Max Pool Size=1;Connect Timeout=3;Application Name=" + Nuevo("pool");
+            return datos;
+        }
+
+        /// <summary>
         /// Ejecuta SQL con psql y devuelve lo que imprime; los valores llegan como :'v1', :'v2'...
         /// </summary>
         public static string Psql(string sql, params object[] valores)

@@ -103,5 +103,20 @@ namespace Chat_V2.Tests
             Assert.Equal("", datos.RegSimiclub("Ana", "Ruiz", "Pérez", email, 30, "F", "5555", "Celular", "Jalisco", "Radio", "Zapopan"));
             Assert.Equal("WEB", Entorno.Psql("SELECT origencaptura FROM pacientes WHERE codigobarra = :'v1'", codigo));
         }
+
+        [Fact]
+        public void Formularios_DevuelvenLaConexionAlPool()
+        {
+            ContactosDatos.csSql unaConexion = Entorno.DatosDeUnaConexion();
+            string marca = Entorno.Nuevo("x");
+            Entorno.Psql("INSERT INTO catalogoproductos (nombre, palabrasrelacionadas) VALUES ('Jarabe', :'v1')", marca);
+
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.Equal("Ok", unaConexion.InsertCorreoToSimitel("Ana", Entorno.Nuevo("ana") + "@simitel.example", "Dudas", "inicio", "Hola"));
+                Assert.Equal(new[] { "Jarabe" }, Columna(unaConexion.GetCatalogosProductos(marca), "nombre"));
+                Assert.NotEqual("", unaConexion.RegSimiclub("Ana", "Ruiz", "Pérez", Entorno.Nuevo("ana") + "@simiclub.example", 30, "F", "5555", "Celular", "Jalisco", "Radio", "Zapopan"));
+            }
+        }
     }
 }
