@@ -85,9 +85,12 @@ namespace Chat_V2_Cliente
                 //Mantiene activo al usuario
                 datos.AccionesUsuarios(0, int.Parse(Session["ChatID"].ToString()), 0);
 
-                // This reads the last row before the count check, so an empty result throws; the
-                // empty catch then swallows it and nothing is rendered.
-                Session["TextoCliente"] = dsConversacion.Tables[0].Rows[dsConversacion.Tables[0].Rows.Count - 1][1].ToString();
+                // The last row is read only when there is one, so an empty conversation still
+                // stores its line count of 0 and renders nothing.
+                if (dsConversacion.Tables[0].Rows.Count > 0)
+                {
+                    Session["TextoCliente"] = dsConversacion.Tables[0].Rows[dsConversacion.Tables[0].Rows.Count - 1][1].ToString();
+                }
                 Session["LineasActualesCliente"] = dsConversacion.Tables[0].Rows.Count;
 
                 if (dsConversacion.Tables[0].Rows.Count > 0)
@@ -98,7 +101,7 @@ namespace Chat_V2_Cliente
                     sb.Clear();
 
                     sb.AppendLine(String.Format("-------------------------------- \n" + DateTime.Now.ToShortDateString() + " <br/>"));
-                    sb.AppendLine(String.Format("Bienvenido " + CodificarTexto(Session["NombreUsuario"].ToString()) + "<br/> "));
+                    sb.AppendLine(String.Format("Bienvenido {0}<br/> ", CodificarTexto(Session["NombreUsuario"].ToString())));
                     sb.AppendLine(String.Format("--------------------------------<br/>"));
                     // This markup is sent to the browser as raw text and is not parsed as server
                     // controls.
