@@ -69,9 +69,8 @@ namespace Chat_V2_Cliente
                     datos.csBd = ConfigurationManager.AppSettings["csChat"].ToString();
                     sala = int.Parse(ConfigurationManager.AppSettings["SalaChat"].ToString());
 
-                    DataSet dsUsuario = new DataSet();
                     //Se valida si el nombre existe y si pertenece a la sala
-                    dsUsuario = datos.AccionesChat(2, 1, sala, 0, txtNombre.Text, 0, 0, 0);
+                    DataSet dsUsuario = datos.AccionesChat(2, 1, sala, 0, txtNombre.Text, 0, 0, 0);
                     // No row means the name is not accepted for the room; the page stays on the
                     // name panel with no message.
                     if (dsUsuario.Tables[0].Rows.Count > 0)
@@ -105,9 +104,7 @@ namespace Chat_V2_Cliente
                 datos.csBd = ConfigurationManager.AppSettings["csChat"].ToString();
                 sala = int.Parse(ConfigurationManager.AppSettings["SalaChat"].ToString());
 
-                DataSet dsInsertarChat = new DataSet();
-
-                dsInsertarChat = datos.AccionesChat(0, int.Parse(Session["ChatID"].ToString()), sala, 0, txtMensaje.Text, 0, 0, 0);
+                datos.AccionesChat(0, int.Parse(Session["ChatID"].ToString()), sala, 0, txtMensaje.Text, 0, 0, 0);
 
                 txtMensaje.Text = "";
                 txtMensaje.Focus();
@@ -121,9 +118,7 @@ namespace Chat_V2_Cliente
                 datos.csBd = ConfigurationManager.AppSettings["csChat"].ToString();
                 sala = int.Parse(ConfigurationManager.AppSettings["SalaChat"].ToString());
 
-                DataSet dsInsertarChat = new DataSet();
-
-                dsInsertarChat = datos.AccionesChat(0, int.Parse(Session["ChatID"].ToString()), sala, 0, txtMensaje.Text, 0, 0, 0);
+                datos.AccionesChat(0, int.Parse(Session["ChatID"].ToString()), sala, 0, txtMensaje.Text, 0, 0, 0);
 
                 // Marks a pending sound of type 1 for the conversation page, which plays it at
                 // most once and then resets both values.

@@ -44,8 +44,6 @@ namespace Chat_V2_Cliente
 
                     myPlayer.SoundLocation = Server.MapPath("Sonidos/WindowsDing.wav");
 
-                    int valor = int.Parse(Session["SonidoEfectuadoCliente"].ToString());
-
                     Session["SonidoCliente"] = 0;
                     Session["SonidoEfectuadoCliente"] = 2;
                 }
@@ -56,8 +54,6 @@ namespace Chat_V2_Cliente
                     System.Media.SoundPlayer myPlayer = new System.Media.SoundPlayer(streamBike);
 
                     myPlayer.SoundLocation = Server.MapPath("Sonidos/WindowsDing2.wav");
-
-                    int valor = int.Parse(Session["SonidoEfectuadoCliente"].ToString());
 
                     Session["SonidoCliente"] = 0;
                     Session["SonidoEfectuadoCliente"] = 2;
@@ -79,8 +75,7 @@ namespace Chat_V2_Cliente
                 sala = int.Parse(ConfigurationManager.AppSettings["SalaChat"].ToString());
 
                 //Se reciben los datos de la conversación
-                DataSet dsConversacion = new DataSet();
-                dsConversacion = datos.AccionesChat(1, int.Parse(Session["ChatID"].ToString()), sala, 0, "", 0, 0, 0);
+                DataSet dsConversacion = datos.AccionesChat(1, int.Parse(Session["ChatID"].ToString()), sala, 0, "", 0, 0, 0);
 
                 //Mantiene activo al usuario
                 datos.AccionesUsuarios(0, int.Parse(Session["ChatID"].ToString()), 0);
