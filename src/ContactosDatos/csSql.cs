@@ -189,13 +189,13 @@ namespace ContactosDatos
                 _comentario.ParameterName = "@Comentario";
                 _comentario.Value = comentario;
 
-                SqlParameter _id = new SqlParameter();
-                _id.ParameterName = "@BlogID";
-                _id.Value = BlogId;
+                SqlParameter _BlogId = new SqlParameter();
+                _BlogId.ParameterName = "@BlogID";
+                _BlogId.Value = BlogId;
                 
                 command.Parameters.Add(_nombre);
                 command.Parameters.Add(_comentario);
-                command.Parameters.Add(_id);                                
+                command.Parameters.Add(_BlogId);                                
                 // The output parameter must be registered before execution, and its name must
                 // match the procedure's OUTPUT parameter. Otherwise execution fails and the method
                 // returns -1.
@@ -239,9 +239,9 @@ namespace ContactosDatos
                 _comentario.ParameterName = "@Comentario";
                 _comentario.Value = comentario;
 
-                SqlParameter _id = new SqlParameter();
-                _id.ParameterName = "@BlogID";
-                _id.Value = BlogId;
+                SqlParameter _BlogId = new SqlParameter();
+                _BlogId.ParameterName = "@BlogID";
+                _BlogId.Value = BlogId;
 
                 SqlParameter _usuario = new SqlParameter();
                 _usuario.ParameterName = "UsuarioRespondeID";
@@ -254,7 +254,7 @@ namespace ContactosDatos
                 command.Parameters.Add(_comentarioID);
                 command.Parameters.Add(_nombre);
                 command.Parameters.Add(_comentario);
-                command.Parameters.Add(_id);
+                command.Parameters.Add(_BlogId);
                 command.Parameters.Add(_usuario);
                 command.Parameters.Add(_Pub);
                 command.Parameters.Add("@id", SqlDbType.Int).Direction = ParameterDirection.Output;
@@ -773,11 +773,11 @@ namespace ContactosDatos
                 SqlCommand command = new SqlCommand("consultarMunicipios", conexion);
                 command.CommandType = CommandType.StoredProcedure;
 
-                SqlParameter _palabra = new SqlParameter();
-                _palabra.ParameterName = "@estado";
-                _palabra.Value = Estado;
+                SqlParameter _estado = new SqlParameter();
+                _estado.ParameterName = "@estado";
+                _estado.Value = Estado;
 
-                command.Parameters.Add(_palabra);
+                command.Parameters.Add(_estado);
 
                 conexion.Open();
                 DataTable dtb = new DataTable();
